@@ -3,7 +3,7 @@
         using EnvDTE;
         using System.IO;
         using System.Xml;
-        using Microsoft.Office.Core;
+        using Microsoft.VisualStudio.CommandBars;
         using System.Runtime.InteropServices;
         using System.Reflection;
         using System.Xml.XPath;
@@ -59,6 +59,64 @@
         			foreach (string szFile in Directory.GetFiles(szAppDirectory + "\\Temp")) 
         				try { File.Delete(szFile); } 
         				catch {}
+        		}
+
+        		/// <summary>Implements the OnConnection method of the IDTExtensibility2 interface. Receives notification that the Add-in is being loaded.</summary>
+        		/// <param term='application'>Root object of the host application.</param>
+        		/// <param term='connectMode'>Describes how the Add-in is being loaded.</param>
+        		/// <param term='addInInst'>Object representing this Add-in.</param>
+        		/// <seealso class='IDTExtensibility2' />
+        		public void OnConnection(object application, Extensibility.ext_ConnectMode connectMode, object addInInst, ref System.Array custom)
+        		{
+        			applicationObject = (_DTE)application;
+        			addInInstance = (AddIn)addInInst;
+
+        			CommandBar barTools = ((CommandBars)applicationObject.CommandBars)["Tools"];
+        			cmdProp = AddCommand("CmdEditProps", "TormeVia Settings...", "Edits the settings of TormeVia Tools");
+        			btnProp = (CommandBarButton)cmdProp.AddControl(barTools, 1);
+        			cmdLineCnt = AddCommand("CmdLineCnt", "Count Lines", "Counts the lines of the solution's files");
+        			btnLineCnt = (CommandBarButton)cmdLineCnt.AddControl(barTools, 1);
+        			cmdBuildCnt = AddCommand("CmdBuildCnt", "Count Build", "Reports the versions of the solution's projects");
+        			btnBuildCnt = (CommandBarButton)cmdBuildCnt.AddControl(barTools, 1);
+        			cmdDocGen = AddCommand("CmdDocGen", "Generate Doc", "Documents the solution's code");
+        			btnDocGen = (CommandBarButton)cmdDocGen.AddControl(barTools, 1);
+        			cmdVerHist = AddCommand("CmdVerHist", "Version History", "Writes a note to the current version");
+        			btnVerHist = (CommandBarButton)cmdVerHist.AddControl(barTools, 1);
+        			cmdVerHistS = AddCommand("CmdVerHistS", "Version History Report", "Reports the version notes");
+        			btnVerHistS = (CommandBarButton)cmdVerHistS.AddControl(barTools, 1);
+        			cmdSummary = AddCommand("CmdSummary", "Summary", "Reports versions, code and lines at once");
+        			btnSummary = (CommandBarButton)cmdSummary.AddControl(barTools, 1);
+        			cmdReminder = AddCommand("CmdReminder", "Reminder", "Shows the reminder notes");
+        			btnReminder = (CommandBarButton)cmdReminder.AddControl(barTools, 1);
+        			cmdWeb = AddCommand("CmdWeb", "TormeVia Tools on the Web", "Opens the home page");
+        			btnWeb = (CommandBarButton)cmdWeb.AddControl(barTools, 1);
+        			btnBuildCnt.Enabled = btnDocGen.Enabled = btnLineCnt.Enabled = btnVerHistS.Enabled = btnSummary.Enabled = btnVerHist.Enabled = false;
+
+        			bevents = applicationObject.Events.BuildEvents;
+        			bevents.OnBuildDone += new _dispBuildEvents_OnBuildDoneEventHandler(OnBuildDone);
+        			sevents = applicationObject.Events.SolutionEvents;
+        			sevents.Opened += new _dispSolutionEvents_OpenedEventHandler(OnSolutionOpened);
+        			sevents.BeforeClosing += new _dispSolutionEvents_BeforeClosingEventHandler(OnSolutionClosing);
+
+        			object objTemp = null;
+        			wndReminder = applicationObject.Windows.CreateToolWindow(addInInstance, "VSUserControlHost.VSUserControlHostCtl", "Reminder", "{B7E3D9A4-5F21-4C6E-9A38-2D4E6F8A1C53}", ref objTemp);
+        			objReminder = (IVSUserControlHostCtl)objTemp;
+        			objReminder.HostUserControl(Assembly.GetExecutingAssembly().Location, "TormeVia.Tools.ReminderCtrl");
+        			reminderCtrl.CtrlDisable();
+        		}
+
+        		/// <summary>Adds the named command, or takes the one an earlier load added.</summary>
+        		private Command AddCommand(string szName, string szText, string szTip)
+        		{
+        			object[] contextGUIDS = new object[] { };
+        			try
+        			{
+        				return applicationObject.Commands.AddNamedCommand(addInInstance, szName, szText, szTip, true, 59, ref contextGUIDS, (int)vsCommandStatus.vsCommandStatusSupported + (int)vsCommandStatus.vsCommandStatusEnabled);
+        			}
+        			catch
+        			{
+        				return applicationObject.Commands.Item("TormeVia.Tools.Connect." + szName, -1);
+        			}
         		}
 
         		/// <summary>Implements the OnDisconnection method of the IDTExtensibility2 interface. Receives notification that the Add-in is being unloaded.</summary>
