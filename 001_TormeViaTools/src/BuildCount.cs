@@ -219,10 +219,9 @@ namespace TormeVia.Tools
 	private String	IncVersion (Project proj)
 	{
 		String filePath = FindAssemblyInfoFile(proj.ProjectItems);
-		// No assembly-info file yields "", not null, so Inc still records the fields left over
-		// from the previous project.
+		// No assembly-info file yields null, so Inc records the project as 0.0.0.0.
 		if (!File.Exists(filePath))
-			return "";
+			return null;
 		String	line;
 		String	version = "";
 		string VersionAttribute = "AssemblyVersion";
