@@ -20,7 +20,7 @@ namespace TormeVia.Tools.Tests
 		[Fact]
 		public void LoadMakesTheCommandsAndFollowsTheSolution()
 		{
-			Sample s = new Sample();
+			using Sample s = new Sample();
 			Dictionary<string, bool> btns = Buttons(s.Host);
 			Assert.Equal(9, btns.Count);
 			Assert.True(btns["CmdEditProps"] && btns["CmdReminder"] && btns["CmdWeb"]);
@@ -42,13 +42,12 @@ namespace TormeVia.Tools.Tests
 		[Fact]
 		public void BuildBumpsTheBuildNumbers()
 		{
-			Sample s = new Sample();
+			using Sample s = new Sample();
 			s.Host.OpenSolution(s.Sln);
 			s.Host.Build();
 			s.Host.CloseSolution();
 			Assert.Contains("AssemblyVersion(\"1.2.4.4\")", s.Read("Lib/Properties/AssemblyInfo.cs"));
-			XmlDocument doc = new XmlDocument();
-			doc.Load(s.Esd);
+			XmlDocument doc = s.Doc();
 			XmlNode lib = doc.SelectSingleNode("//solution/build/project[@name='Lib']");
 			XmlNode app = doc.SelectSingleNode("//solution/build/project[@name='App']");
 			Assert.Equal("1.2.4.4", lib.Attributes["major"].Value + "." + lib.Attributes["minor"].Value + "." + lib.Attributes["build"].Value + "." + lib.Attributes["revision"].Value);
@@ -58,7 +57,7 @@ namespace TormeVia.Tools.Tests
 		[Fact]
 		public void ReminderNotesAreKeptInTheSolutionDocument()
 		{
-			Sample s = new Sample();
+			using Sample s = new Sample();
 			s.Write("App.esd", "<solution name='App'><reminder><item name='todo'><text>call Bob</text>" +
 				"<settings family='Courier New' size='8' italic='false' bold='false' color='#000000' /></item></reminder></solution>");
 			s.Host.OpenSolution(s.Sln);
@@ -66,8 +65,7 @@ namespace TormeVia.Tools.Tests
 			Assert.Equal("call Bob", s.Reminder("textNote").Text);
 			s.Reminder("textNote").Text = "call Bob and Ann";
 			s.Host.CloseSolution();
-			XmlDocument doc = new XmlDocument();
-			doc.Load(s.Esd);
+			XmlDocument doc = s.Doc();
 			Assert.Equal("call Bob and Ann", doc.SelectSingleNode("//solution/reminder/item[@name='todo']/text").InnerText);
 		}
 	}
