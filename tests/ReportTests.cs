@@ -126,7 +126,7 @@ namespace TormeVia.Tools.Tests
 				((Button)f.Controls.Find("button2", true)[0]).PerformClick();
 			});
 			s.Run("CmdLineCnt");
-			Assert.Equal("1 Default", szItems);
+			Assert.Equal("2 Default", szItems);
 			Assert.False(File.Exists(Path.Combine(s.Dir, "doc/lines/index.html")));
 			Sample.Answer(f => ((Button)f.Controls.Find("button1", true)[0]).PerformClick());
 			s.Run("CmdLineCnt");

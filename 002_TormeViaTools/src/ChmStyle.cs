@@ -48,7 +48,7 @@ namespace TormeVia.Tools
       try
       {
         szAppDir = docStg.SelectSingleNode("//estools/@appdir").Value;
-        szTemp = @"C:\$chm_addin_temp$";
+        szTemp = Path.Combine(Path.GetTempPath(), "$chm_addin_temp$");
         int i = 0;
         // Probes the numbered temp folders upward until one is free, so a leftover folder from an
         // earlier run is never reused.
@@ -136,9 +136,9 @@ namespace TormeVia.Tools
       sw.WriteLine("Language=0x409 English (United States)");
       sw.WriteLine("");
       sw.WriteLine("[WINDOWS]");
-      XmlNode ndName = docStg.SelectSingleNode("//solution/@name");
-      // The window title comes from the settings solution name and falls back to an empty string
-      // when that attribute is missing.
+      XmlNode ndName = docSln.SelectSingleNode("//solution/@name");
+      // The window title is the solution's name, or an empty string when that attribute is
+      // missing.
       sw.WriteLine("main=\"{0}\",\"toc.hhc\",,\"{1}\",,,,,,0x42520,,0x302c,[0,0,1600,1200],0x1000000,,,,,,0\n", ndName != null ? ndName.Value : "", szHtml, "");
       sw.WriteLine("[FILES]");
 
