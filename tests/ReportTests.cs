@@ -98,7 +98,6 @@ namespace TormeVia.Tools.Tests
 		public void WebPageNamesTheInstalledUpdates()
 		{
 			using Sample s = new Sample();
-			s.Setting("//estools/updates", "");
 			XmlDocument doc = new XmlDocument();
 			string szSettings = Path.Combine(Path.GetDirectoryName(typeof(Connect).Assembly.Location), "settings.xml");
 			doc.Load(szSettings);
