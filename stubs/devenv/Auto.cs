@@ -26,11 +26,6 @@ namespace DevEnv
 			this.casts = casts;
 		}
 
-		public static T Make<T>(Auto auto)
-		{
-			return (T)auto.GetTransparentProxy();
-		}
-
 		public object Proxy { get { return GetTransparentProxy(); } }
 
 		public void Fire(string szEvent, params object[] args)
@@ -76,7 +71,6 @@ namespace DevEnv
 				if (szName == "GetHashCode") return RuntimeHelpers.GetHashCode(self);
 				if (szName == "Equals") return ReferenceEquals(self, args[0]);
 				if (szName == "ToString") return GetProxiedType().Name;
-				if (szName == "GetType") return GetProxiedType();
 			}
 			Func<object[], object> f;
 			if (Calls.TryGetValue(szName, out f)) return Convert(call, f(args));

@@ -79,7 +79,7 @@ namespace DevEnv
 					foreach (BaseTypeSyntax b in td.BaseList.Types)
 					{
 						Auto bt = new Auto(typeof(CodeElement));
-						bt.Values["Name"] = bt.Values["FullName"] = b.Type.ToString();
+						bt.Values["Name"] = b.Type.ToString();
 						bases.Add(bt.Proxy);
 					}
 				el.Values["Bases"] = Host.Collection(typeof(CodeElements), bases);

@@ -63,7 +63,6 @@ namespace DevEnv
 			Dte.Values["Solution"] = Solution.Proxy;
 			Solution.Values["FullName"] = Solution.Values["FileName"] = "";
 			Solution.Calls["get_Projects"] = a => Collection(typeof(Projects), projects);
-			Solution.Calls["get_Count"] = a => projects.Count;
 			Solution.Calls["GetEnumerator"] = a => projects.GetEnumerator();
 		}
 
@@ -82,7 +81,6 @@ namespace DevEnv
 			string szFull = szProgId + "." + szName;
 			if (commands.ContainsKey(szFull)) throw new ArgumentException("Command " + szFull + " exists");
 			Auto cmd = new Auto(typeof(Command));
-			cmd.Values["Name"] = szFull;
 			cmd.Calls["AddControl"] = a =>
 			{
 				Auto btn = new Auto(typeof(CommandBarButton));
@@ -131,7 +129,6 @@ namespace DevEnv
 			Auto wnd = new Auto(typeof(Window));
 			wnd.Calls["get_Visible"] = a => frm.Visible;
 			wnd.Calls["set_Visible"] = a => { frm.Visible = (bool)a[0]; return null; };
-			wnd.Values["Caption"] = szCaption;
 			return wnd.Proxy;
 		}
 
@@ -146,10 +143,8 @@ namespace DevEnv
 				szProgId = pid.Value;
 				AddInObject = Activator.CreateInstance(t);
 			}
-			Auto addin = new Auto(typeof(AddIn));
-			addin.Values["ProgID"] = szProgId;
 			Array custom = new object[0];
-			((IDTExtensibility2)AddInObject).OnConnection(Dte.Proxy, ext_ConnectMode.ext_cm_Startup, addin.Proxy, ref custom);
+			((IDTExtensibility2)AddInObject).OnConnection(Dte.Proxy, ext_ConnectMode.ext_cm_Startup, new Auto(typeof(AddIn)).Proxy, ref custom);
 			((IDTExtensibility2)AddInObject).OnStartupComplete(ref custom);
 		}
 
@@ -186,7 +181,7 @@ namespace DevEnv
 				if (!File.Exists(szProj)) continue;
 				Auto proj = new Auto(typeof(Project));
 				proj.Values["Name"] = m.Groups[1].Value;
-				proj.Values["FullName"] = proj.Values["FileName"] = szProj;
+				proj.Values["FullName"] = szProj;
 				proj.Values["ProjectItems"] = Items(Path.GetDirectoryName(szProj));
 				projects.Add(proj.Proxy);
 			}

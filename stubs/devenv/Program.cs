@@ -51,8 +51,6 @@ namespace DevEnv
 			}
 		}
 
-		public ToolStripMenuItem MenuTools { get { return menuTools; } }
-
 		[STAThread]
 		static void Main(string[] args)
 		{
