@@ -161,6 +161,8 @@ namespace TormeVia.Tools.Tests
 			s.Write("Lib/c.html", "<p>\n\n<b/> <!-- open\n still\n");
 			s.Write("Lib/d.txt", "one\n\n  two\n");
 			s.Write("Lib/e.sql", "select 1\n\n");
+			s.Write("Lib/f.cs", "using System;\n/* Notes\n   on the basket\n*/\nclass A\n{\n\tint n; /* running */\n\tvoid F() { }\n}\n");
+			s.Write("Lib/g.xml", "<notes>\n  <!-- one -->\n  <!-- two\n  -->\n  <note>x</note>\n</notes>\n");
 			s.Host.OpenSolution(s.Sln);
 			s.Run("CmdLineCnt");
 			XmlNode lib = s.Doc().SelectSingleNode("//lines/project[@name='Lib']");
@@ -175,6 +177,9 @@ namespace TormeVia.Tools.Tests
 			Assert.Equal("2 2 1 2 5", figures("c.html"));
 			Assert.Equal("0 2 0 2 4", figures("d.txt"));
 			Assert.Equal("1 0 0 2 3", figures("e.sql"));
+			// a comment closed on its own line ends there, and its closing marker is not code
+			Assert.Equal("6 4 1 1 10", figures("f.cs"));
+			Assert.Equal("3 3 0 1 7", figures("g.xml"));
 		}
 	}
 }

@@ -45,8 +45,9 @@ namespace TormeVia.Tools {
 
           // multi-line comment
           if (bSec) {
+            // The '/' of "*/" is skipped, so it is not taken for code.
             if (szLine[i] == '*' && szLine[i+1] == '/') {
-              bSec = false; bSecEnd = true;
+              bSec = false; bSecEnd = true; i++;
             }
             continue;
           }
@@ -70,9 +71,9 @@ namespace TormeVia.Tools {
 
           // check only between strings
           if (!bApo && szLine[i] == '/' && szLine[i+1] == '*') {
-            // The block stays open for the following lines. The current line is classified right
-            // away and jumps to endline.
-            bSec = true;
+            // The block stays open for the following lines unless its "*/" stands later on this
+            // line. The current line is classified right away and jumps to endline.
+            bSec = szLine.IndexOf("*/", i+2) < 0;
             if (bMix) {
               nMix ++; goto endline;
             } else {
@@ -89,8 +90,8 @@ namespace TormeVia.Tools {
         if (bSec) { nCom ++; goto endline; }
 
         // The last character was skipped by the loop, so a line like "}" of length 1 becomes
-        // source only through this check.
-        if (szLine.Length != 0 &&
+        // source only through this check. The '/' of a closing "*/" at the end is not code.
+        if (szLine.Length != 0 && !(bSecEnd && szLine.EndsWith("*/")) &&
           szLine[szLine.Length-1] != ' ' && szLine[szLine.Length-1] != '\t')
           bMix = true;
 
@@ -315,8 +316,9 @@ namespace TormeVia.Tools {
           // multi-line comment
           if (bSec) {
             try {
+              // The matched "-->" is skipped, so it is not taken for text.
               if (szLine[i] == '-' && szLine[i+1] == '-' && szLine[i+2] == '>') {
-                bSec = false;
+                bSec = false; i += 2;
               }
             } catch { }
           } else {
