@@ -61,8 +61,8 @@ namespace TormeVia.Tools.Tests
 			return doc;
 		}
 
-		/// <summary>Answers the next modal dialog that opens, as a user would.</summary>
-		public static void Answer(Action<Form> act)
+		/// <summary>Answers the next modal dialog that opens, as a user would; stop the timer if none may open.</summary>
+		public static Timer Answer(Action<Form> act)
 		{
 			Timer t = new Timer();
 			t.Interval = 100;
@@ -72,6 +72,7 @@ namespace TormeVia.Tools.Tests
 					if (f.Modal) { t.Stop(); act(f); return; }
 			};
 			t.Start();
+			return t;
 		}
 
 		public string Sln { get { return Path.Combine(Dir, "App.sln"); } }

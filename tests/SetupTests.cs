@@ -34,12 +34,13 @@ namespace TormeVia.Tools.Tests
 			return bBox;
 		}
 
-		string Package(string szOut)
+		/// <summary>A package of one xslt style named szName; with bOptions, also its options page.</summary>
+		string Package(string szName, string szOut, bool bOptions)
 		{
-			string szPkg = Path.Combine(szDir, "plain.estwu");
-			File.WriteAllText(szPkg, "<estwu><info name='Plain' uname='Test.Styles.Plain' esid='42' /><settings>" +
-				"<options><values hhc='chmcmd' /><page name='Plain' class='TormeVia.Tools.ChmStyle' assembly='Styles\\unv_DefaultChm\\TormeVia.Tools.Chm.dll' /></options>" +
-				"<style directory='Styles\\unv_Plain' type='build' runtype='xslt' run='plain.xslt' /></settings>" +
+			string szPkg = Path.Combine(szDir, szName + ".estwu");
+			File.WriteAllText(szPkg, "<estwu><info name='" + szName + "' uname='Test.Styles." + szName + "' esid='42' /><settings>" +
+				(bOptions ? "<options><values hhc='chmcmd' /><page name='" + szName + "' class='TormeVia.Tools.ChmStyle' assembly='Styles\\unv_DefaultChm\\TormeVia.Tools.Chm.dll' /></options>" : "") +
+				"<style directory='Styles\\unv_" + szName + "' type='build' runtype='xslt' run='plain.xslt' /></settings>" +
 				"<file out='" + szOut + "'>" + Convert.ToBase64String(File.ReadAllBytes(Path.Combine(szBin, "Styles/unv_Default/build.xslt"))) + "</file></estwu>");
 			return szPkg;
 		}
@@ -56,7 +57,7 @@ namespace TormeVia.Tools.Tests
 		public void WebUpdateInstallsAPackageOnceAndTheUpdatesPageRemovesIt()
 		{
 			string szSettings = InstallFolder();
-			string szPkg = Package("Styles\\unv_Plain\\plain.xslt");
+			string szPkg = Package("Plain", "Styles\\unv_Plain\\plain.xslt", true);
 			Assert.True(RunUntilBox(Path.Combine(szDir, "WebUpdate.exe"), "\"" + szPkg + "\"", null));
 			XmlDocument doc = new XmlDocument();
 			doc.Load(szSettings);
@@ -71,7 +72,13 @@ namespace TormeVia.Tools.Tests
 			Assert.True(RunUntilBox(Path.Combine(szDir, "WebUpdate.exe"), "\"" + szPkg + "\"", null));
 			Assert.Equal(szInstalled, File.ReadAllText(szSettings));
 
-			// the Updates page of the settings dialog uninstalls it again
+			// a package without options gets no userdata
+			Assert.True(RunUntilBox(Path.Combine(szDir, "WebUpdate.exe"), "\"" + Package("Bare", "Styles\\unv_Bare\\plain.xslt", false) + "\"", null));
+			doc.Load(szSettings);
+			Assert.Equal("Bare", doc.SelectSingleNode("//estools/styles/style[@uname='Test.Styles.Bare']/@name").Value);
+			Assert.Null(doc.SelectSingleNode("//estools/userdata/Test.Styles.Bare"));
+
+			// the Updates page of the settings dialog uninstalls both again
 			Directory.CreateDirectory(Path.Combine(szDir, "Temp"));
 			doc.SelectSingleNode("//estools/@appdir").Value = szDir;
 			doc.SelectSingleNode("//estools/display/@build").Value = "Test.Styles.Plain";
@@ -80,14 +87,21 @@ namespace TormeVia.Tools.Tests
 			TreeView tree = (TreeView)dlg.Controls.Find("treePages", true)[0];
 			tree.SelectedNode = tree.Nodes[1];
 			ComboBox combo = (ComboBox)dlg.Controls.Find("comboStyles", true)[0];
-			combo.SelectedIndex = combo.Items.Count - 1;
-			((Button)dlg.Controls.Find("btnRem", true)[0]).PerformClick();
+			for (int n = 0; n < 2; n++)
+			{
+				combo.SelectedIndex = combo.Items.Count - 1;
+				((Button)dlg.Controls.Find("btnRem", true)[0]).PerformClick();
+			}
+			// an error box while saving is closed, so that the asserts below tell of it
+			Timer t = Sample.Answer(f => f.Close());
 			((Button)dlg.Controls.Find("btnOK", true)[0]).PerformClick();
-			Assert.Null(doc.SelectSingleNode("//*[@uname='Test.Styles.Plain']"));
+			t.Stop();
+			Assert.Null(doc.SelectSingleNode("//*[@uname='Test.Styles.Plain' or @uname='Test.Styles.Bare']"));
 			Assert.Null(doc.SelectSingleNode("//estools/userdata/Test.Styles.Plain"));
 			Assert.Equal("[user]", doc.SelectSingleNode("//estools/display/@build").Value);
 			Assert.False(Directory.Exists(Path.Combine(szDir, "Styles/unv_Plain")));
-			Assert.Single(Directory.GetFiles(Path.Combine(szDir, "Temp")));
+			Assert.False(Directory.Exists(Path.Combine(szDir, "Styles/unv_Bare")));
+			Assert.Equal(2, Directory.GetFiles(Path.Combine(szDir, "Temp")).Length);
 		}
 
 		[Fact]
@@ -95,7 +109,7 @@ namespace TormeVia.Tools.Tests
 		{
 			string szSettings = InstallFolder();
 			string szBefore = File.ReadAllText(szSettings);
-			Assert.True(RunUntilBox(Path.Combine(szDir, "WebUpdate.exe"), "\"" + Package("..\\evil.xslt") + "\"", null));
+			Assert.True(RunUntilBox(Path.Combine(szDir, "WebUpdate.exe"), "\"" + Package("Plain", "..\\evil.xslt", true) + "\"", null));
 			Assert.Equal(szBefore, File.ReadAllText(szSettings));
 			Assert.False(File.Exists(Path.Combine(Path.GetDirectoryName(szDir), "evil.xslt")));
 		}

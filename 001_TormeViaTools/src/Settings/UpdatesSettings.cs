@@ -98,8 +98,8 @@ namespace TormeVia.Tools.Settings
 
         /// <summary>
         /// For each queued style, this removes every element carrying its uname and its userdata
-        /// entry. It also resets display attributes that pointed at it to "[user]", then moves its
-        /// files aside.
+        /// entry, where it has one (only updates with options get one). It also resets display
+        /// attributes that pointed at it to "[user]", then moves its files aside.
         /// </summary>
         public void SaveSettings()
         {
@@ -113,7 +113,10 @@ namespace TormeVia.Tools.Settings
                     node3.ParentNode.RemoveChild(node3);
                 }
                 XmlNode node2 = ownerDocument.SelectSingleNode("//estools/userdata/" + str2);
-                node2.ParentNode.RemoveChild(node2);
+                if (node2 != null)
+                {
+                    node2.ParentNode.RemoveChild(node2);
+                }
                 foreach (XmlNode node4 in ownerDocument.SelectSingleNode("//estools/display").Attributes)
                 {
                     if (node4.Value == str2)
