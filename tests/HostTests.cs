@@ -46,12 +46,23 @@ namespace TormeVia.Tools.Tests
 			s.Host.OpenSolution(s.Sln);
 			s.Host.Build();
 			s.Host.CloseSolution();
-			Assert.Contains("AssemblyVersion(\"1.2.4.4\")", s.Read("Lib/Properties/AssemblyInfo.cs"));
+			Assert.Contains("// [assembly: AssemblyVersion(\"1.0.*\")]\n[assembly: AssemblyVersion(\"1.2.4.4\")]", s.Read("Lib/Properties/AssemblyInfo.cs"));
 			XmlDocument doc = s.Doc();
 			XmlNode lib = doc.SelectSingleNode("//solution/build/project[@name='Lib']");
 			XmlNode app = doc.SelectSingleNode("//solution/build/project[@name='App']");
 			Assert.Equal("1.2.4.4", lib.Attributes["major"].Value + "." + lib.Attributes["minor"].Value + "." + lib.Attributes["build"].Value + "." + lib.Attributes["revision"].Value);
 			Assert.Equal("0.0.0.0", app.Attributes["major"].Value + "." + app.Attributes["minor"].Value + "." + app.Attributes["build"].Value + "." + app.Attributes["revision"].Value);
+
+			// a version with no closing quote is reported and left as it is
+			s.Write("App/Properties/AssemblyInfo.cs", "[assembly: AssemblyVersion(\"1.0\n");
+			s.Host.OpenSolution(s.Sln);
+			string szAsked = null;
+			Sample.Answer(f => { szAsked = f.Text; f.Close(); });
+			s.Host.Build();
+			s.Host.CloseSolution();
+			Assert.Equal("TormeVia Tools", szAsked);
+			Assert.Equal("[assembly: AssemblyVersion(\"1.0\n", s.Read("App/Properties/AssemblyInfo.cs"));
+			Assert.Null(s.Doc().SelectSingleNode("//solution/build/project[@name='App']"));
 		}
 
 		[Fact]

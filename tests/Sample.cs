@@ -21,7 +21,7 @@ namespace TormeVia.Tools.Tests
 				"Project(\"{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}\") = \"Lib\", \"Lib\\Lib.csproj\", \"{1}\"\nEndProject\n" +
 				"Project(\"{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}\") = \"App\", \"App\\App.csproj\", \"{2}\"\nEndProject\n");
 			Write("Lib/Lib.csproj", "<Project />\n");
-			Write("Lib/Properties/AssemblyInfo.cs", "using System.Reflection;\n[assembly: AssemblyVersion(\"1.2.3.4\")]\n");
+			Write("Lib/Properties/AssemblyInfo.cs", "using System.Reflection;\n// [assembly: AssemblyVersion(\"1.0.*\")]\n[assembly: AssemblyVersion(\"1.2.3.4\")]\n");
 			Write("Lib/Reader.cs", "namespace Lib\n{\n\t/// <summary>Reads notes.</summary>\n\tpublic class Reader\n\t{\n" +
 				"\t\t// the count\n\t\tint count; // so far\n\n" +
 				"\t\t/// <summary>Reads a line.</summary>\n\t\t/// <param name=\"line\">The line.</param>\n" +

@@ -202,7 +202,9 @@ namespace TormeVia.Tools
 			VersionAttribute = "AssemblyVersionAttribute";
 		while ((line = aiFile.ReadLine()) != null)
 		{
-			if (line.IndexOf(VersionAttribute) > 0)
+			// A commented line, such as the template's example "// [assembly: AssemblyVersion("1.0.*")]",
+			// is not the attribute.
+			if (line.IndexOf(VersionAttribute) > 0 && !line.TrimStart().StartsWith("//") && !line.TrimStart().StartsWith("'"))
 			{
 				// The value is taken between the first two double quotes after the attribute name,
 				// e.g. [assembly: AssemblyVersion("1.0.*")] gives "1.0.*".
@@ -219,16 +221,26 @@ namespace TormeVia.Tools
 	private String	IncVersion (Project proj)
 	{
 		String filePath = FindAssemblyInfoFile(proj.ProjectItems);
-		// No assembly-info file yields null, so Inc records the project as 0.0.0.0.
+		// No assembly-info file, or one without the attribute, yields null, so Inc records the
+		// project as 0.0.0.0.
 		if (!File.Exists(filePath))
 			return null;
 		String	line;
-		String	version = "";
+		String	version = null;
 		string VersionAttribute = "AssemblyVersion";
 		if (proj.FullName.EndsWith(".vcproj"))
 			VersionAttribute = "AssemblyVersionAttribute";
 		StreamReader aiFile = new StreamReader(filePath);
-		StreamWriter newAiFile = new StreamWriter(filePath + "_n");
+		StreamWriter newAiFile;
+		try
+		{
+			newAiFile = new StreamWriter(filePath + "_n");
+		}
+		catch
+		{
+			aiFile.Close();
+			throw;
+		}
 		if (aiFile == null || newAiFile == null)
 			return null;
 		try
@@ -236,8 +248,9 @@ namespace TormeVia.Tools
 			while ((line = aiFile.ReadLine()) != null)
 			{
 				// IndexOf must be greater than zero, so an attribute name at column 0 is never
-				// matched; the attribute must follow something such as "[assembly: ".
-				if (line.IndexOf(VersionAttribute) > 0)
+				// matched; the attribute must follow something such as "[assembly: ". Commented
+				// lines are copied as they are.
+				if (line.IndexOf(VersionAttribute) > 0 && !line.TrimStart().StartsWith("//") && !line.TrimStart().StartsWith("'"))
 				{
 					int start;
 					int end;
@@ -246,9 +259,15 @@ namespace TormeVia.Tools
 						start = line.IndexOf ('"', line.IndexOf (VersionAttribute));
 						end = line.IndexOf ('"', start+1);
 						// If the closing quote is not on this line, the next line is joined with
-						// "\n" and the search repeats until a quote after start is found.
+						// "\n" and the search repeats until a quote after start is found. With no
+						// closing quote before the end of the file, the file is left as it was.
 						if (end <= start)
-							line += "\n"+aiFile.ReadLine();
+						{
+							String next = aiFile.ReadLine();
+							if (next == null)
+								throw new FormatException("No closing quote after " + VersionAttribute + " in " + filePath);
+							line += "\n"+next;
+						}
 					} while (end <= start);
 					version = line.Substring(start+1, end-start-1);
 					GetVersionInfo(version);
