@@ -51,6 +51,28 @@ namespace TormeVia.Tools.Tests
 		}
 
 		[Fact]
+		public void FlatIcoButtonRaisesItsMouseEvents()
+		{
+			Form frm = new Form();
+			FlatIcoButton btn = new FlatIcoButton();
+			frm.Controls.Add(btn);
+			frm.Show();
+			string szSeen = "";
+			btn.MouseEnter += (s, e) => szSeen += "enter ";
+			btn.MouseDown += (s, e) => szSeen += "down ";
+			btn.MouseUp += (s, e) => szSeen += "up ";
+			btn.MouseLeave += (s, e) => szSeen += "leave";
+			MouseEventArgs me = new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0);
+			BindingFlags bf = BindingFlags.NonPublic | BindingFlags.Instance;
+			typeof(Control).GetMethod("OnMouseEnter", bf).Invoke(btn, new object[] { EventArgs.Empty });
+			typeof(Control).GetMethod("OnMouseDown", bf).Invoke(btn, new object[] { me });
+			typeof(Control).GetMethod("OnMouseUp", bf).Invoke(btn, new object[] { me });
+			typeof(Control).GetMethod("OnMouseLeave", bf).Invoke(btn, new object[] { EventArgs.Empty });
+			frm.Close();
+			Assert.Equal("enter down up leave", szSeen);
+		}
+
+		[Fact]
 		public void SettingsDialogSavesTheStylesPage()
 		{
 			string szDir = System.IO.Path.GetDirectoryName(typeof(Connect).Assembly.Location);

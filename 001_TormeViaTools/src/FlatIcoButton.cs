@@ -140,34 +140,41 @@ namespace TormeVia.Tools
 
         protected override void OnMouseDown(MouseEventArgs e)
         {
+            base.OnMouseDown(e);
             btnState = ButtonState.MouseDown;
-            // Repaints right away on a new Graphics instead of waiting for a paint message.
-            // OnPaint only uses e.Graphics, so the empty rectangle does not matter.
-            OnPaint(new PaintEventArgs(CreateGraphics(), new Rectangle(0, 0, 0, 0)));
+            // Repaints right away on a new Graphics, released afterwards, instead of waiting for a
+            // paint message. OnPaint only uses e.Graphics, so the empty rectangle does not matter.
+            using (Graphics g = CreateGraphics())
+                OnPaint(new PaintEventArgs(g, new Rectangle(0, 0, 0, 0)));
         }
 
         protected override void OnMouseEnter(EventArgs e)
         {
+            base.OnMouseEnter(e);
             btnState = ButtonState.MouseOver;
-            OnPaint(new PaintEventArgs(CreateGraphics(), new Rectangle(0, 0, 0, 0)));
+            using (Graphics g = CreateGraphics())
+                OnPaint(new PaintEventArgs(g, new Rectangle(0, 0, 0, 0)));
         }
 
         protected override void OnMouseLeave(EventArgs e)
         {
+            base.OnMouseLeave(e);
             btnState = ButtonState.None;
-            OnPaint(new PaintEventArgs(CreateGraphics(), new Rectangle(0, 0, 0, 0)));
+            using (Graphics g = CreateGraphics())
+                OnPaint(new PaintEventArgs(g, new Rectangle(0, 0, 0, 0)));
         }
 
         protected override void OnMouseUp(MouseEventArgs e)
         {
             // A release only counts if the press started on this button. A release outside the
-            // bounds keeps the pressed look until MouseLeave resets it. Because the test is
-            // strict, x or y equal to 0 counts as outside.
+            // bounds keeps the pressed look until MouseLeave resets it.
+            base.OnMouseUp(e);
             if (btnState != ButtonState.MouseDown) return; 
-            if (e.X > 0 && e.Y > 0 && e.X < Width && e.Y < Height)
+            if (e.X >= 0 && e.Y >= 0 && e.X < Width && e.Y < Height)
             {
                 btnState = ButtonState.MouseOver;
-                OnPaint(new PaintEventArgs(CreateGraphics(), new Rectangle(0, 0, 0, 0)));
+                using (Graphics g = CreateGraphics())
+                    OnPaint(new PaintEventArgs(g, new Rectangle(0, 0, 0, 0)));
             }
         }
 
@@ -182,7 +189,8 @@ namespace TormeVia.Tools
                 // Setting the image repaints immediately. Null is allowed, and every paint branch
                 // then draws only the background.
                 imgBitmap = value;
-                OnPaint(new PaintEventArgs(CreateGraphics(), new Rectangle(0, 0, 0, 0)));
+                using (Graphics g = CreateGraphics())
+                    OnPaint(new PaintEventArgs(g, new Rectangle(0, 0, 0, 0)));
             }
         }
 	}
