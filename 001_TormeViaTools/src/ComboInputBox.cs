@@ -135,13 +135,15 @@ namespace TormeVia.Tools
         /// </summary>
         public static object Show(string szTitle, string szDescription, object[] items)
         {
-            ComboInputBox ib = new ComboInputBox();
-            ib.label1.Text = szDescription;
-            ib.Text = szTitle;
-            ib.comboBox1.Items.AddRange(items);
-            if (items.Length > 0) ib.comboBox1.SelectedIndex = 0;
-            if (ib.ShowDialog() == DialogResult.Cancel) return null;
-            else return ib.comboBox1.SelectedItem;
+            using (ComboInputBox ib = new ComboInputBox())
+            {
+                ib.label1.Text = szDescription;
+                ib.Text = szTitle;
+                ib.comboBox1.Items.AddRange(items);
+                if (items.Length > 0) ib.comboBox1.SelectedIndex = 0;
+                if (ib.ShowDialog() == DialogResult.Cancel) return null;
+                else return ib.comboBox1.SelectedItem;
+            }
         }
 	}
 }

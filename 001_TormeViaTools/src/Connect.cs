@@ -385,8 +385,8 @@
 
 				public void OnSolutionClosing()
 				{
-					// Errors are swallowed so closing the solution is never blocked. When no
-					// document was loaded, the method returns before disabling the buttons.
+					// Errors are reported and never block closing the solution. When no document
+					// was loaded, the method returns before disabling the buttons.
 					try
 					{
 						bSolOpened = false;
@@ -395,10 +395,13 @@
 						if (docSolution == null) return;
 						string szTemp = ((_Solution)applicationObject.Solution).FileName;
 						string szOut = szTemp.Substring(0, szTemp.Length - Path.GetExtension(szTemp).Length) + ".esd";
-						docSolution.Save(szOut);
 						btnBuildCnt.Enabled = btnDocGen.Enabled = btnLineCnt.Enabled = btnVerHistS.Enabled = btnSummary.Enabled = btnVerHist.Enabled = false;
+						docSolution.Save(szOut);
 					}
-					catch {}
+					catch (Exception e)
+					{
+						MessageBox.Show("Error while saving the solution's data:\n" + e.Message, "TormeVia Tools", MessageBoxButtons.OK, MessageBoxIcon.Error);
+					}
 				}
 
 				public void OnSolutionOpened()
@@ -513,8 +516,14 @@
 							XslTransform xslt = new XslTransform();
 							xslt.Load(szDir + "\\" + szRun);
 							XmlWriter xwOut = new XmlTextWriter(szPath + "\\index.html", null);
-							xslt.Transform(docSolution.CreateNavigator(), null, xwOut, null);
-							xwOut.Close();
+							try
+							{
+								xslt.Transform(docSolution.CreateNavigator(), null, xwOut, null);
+							}
+							finally
+							{
+								xwOut.Close();
+							}
 							applicationObject.ItemOperations.Navigate(szPath + "\\index.html", vsNavigateOptions.vsNavigateOptionsNewWindow);
 							break;
 						}

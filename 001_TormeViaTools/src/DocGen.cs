@@ -75,10 +75,10 @@ namespace TormeVia.Tools
 						// This MASSIVE HAACK atrempts to make C++ comments resemble C# (surrounded by <doc>)
 						// by removing "/" itself (not //, i.e. the opening "/" of a closing tag).
 						string szClean="";
-						// The first character is checked apart from the loop because the loop
-						// tests the character before the current one.
+						// The first and last characters are checked apart from the loop because
+						// the loop tests the characters before and after the current one.
 						if(szComplete[0]!='/') szClean+=szComplete[0];
-						for(int i=1;i<szComplete.Length;i++)
+						for(int i=1;i<szComplete.Length-1;i++)
 						{
 							// Keep a '/' only when it follows '<' or comes before '>'. That keeps
 							// closing tags like "</summary>" and self-closing tags like "<see/>",

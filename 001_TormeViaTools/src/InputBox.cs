@@ -135,12 +135,14 @@ namespace TormeVia.Tools
         /// </summary>
         public static string Show(string szTitle, string szDescription, string szDefault)
         {            
-            InputBox ib = new InputBox();
-            ib.label1.Text = szDescription;
-            ib.Text = szTitle;
-            ib.textBox1.Text = szDefault;
-            if (ib.ShowDialog() == DialogResult.Cancel) return null;
-            else return ib.textBox1.Text;            
+            using (InputBox ib = new InputBox())
+            {
+                ib.label1.Text = szDescription;
+                ib.Text = szTitle;
+                ib.textBox1.Text = szDefault;
+                if (ib.ShowDialog() == DialogResult.Cancel) return null;
+                else return ib.textBox1.Text;            
+            }
         }
 	}
 }
