@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Text;
 using System.Windows.Forms;
@@ -27,6 +28,10 @@ namespace TormeVia.Tools.Tests
 		public void BuildCompilesToAHelpFile()
 		{
 			using Sample s = new Sample();
+			// a compiler that writes more to standard output than a pipe holds, and gives up after 5 s
+			s.Write("hhc", "#!/bin/sh\ntimeout 5 head -c 200000 /dev/zero || exit 1\nexec hhc.exe \"$1\"\n");
+			Process.Start("chmod", "+x \"" + Path.Combine(s.Dir, "hhc") + "\"").WaitForExit();
+			s.Setting("//estools/userdata/TormeVia.Tools.Styles.ChmAddin/@hhc", Path.Combine(s.Dir, "hhc"));
 			string szChm = Chm(s, "build", "CmdBuildCnt");
 			Assert.Contains("/buildSolution.html", szChm);
 			Assert.DoesNotContain("/linesLib.html", szChm);

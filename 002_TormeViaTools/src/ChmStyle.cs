@@ -32,8 +32,14 @@ namespace TormeVia.Tools
       }
       xsl.Load(docXslt);
       XmlTextWriter xw = new XmlTextWriter(szOut, System.Text.Encoding.UTF8);
-      xsl.Transform(docIn, null, xw);
-      xw.Close();
+      try
+      {
+        xsl.Transform(docIn, null, xw);
+      }
+      finally
+      {
+        xw.Close();
+      }
     }
     
     void DoXslTocTransform(XmlDocument docIn, string szType, StreamWriter swOut)
@@ -45,6 +51,7 @@ namespace TormeVia.Tools
 
     public string Generate(XmlDocument docSln, string szOut, string szType, XmlDocument docStg)
     {
+      StreamWriter sw = null;
       try
       {
         szAppDir = docStg.SelectSingleNode("//estools/@appdir").Value;
@@ -61,7 +68,7 @@ namespace TormeVia.Tools
         Directory.CreateDirectory(szTemp);
 
       // create toc
-      StreamWriter sw = new StreamWriter(szTemp + @"\toc.hhc");
+      sw = new StreamWriter(szTemp + @"\toc.hhc");
       sw.WriteLine("<!DOCTYPE HTML PUBLIC \"-//IETF//DTD HTML//EN\">");
       sw.WriteLine("<HTML>\n<HEAD>");
       sw.WriteLine("<meta name=\"GENERATOR\" content=\"Microsoft&reg; HTML Help Workshop 4.1\">");
@@ -163,10 +170,9 @@ namespace TormeVia.Tools
         prHHC.StartInfo.RedirectStandardOutput = true;
         Application.DoEvents();
         prHHC.Start();
-        // Both redirected streams are drained before waiting, so the compiler cannot block on a
-        // full output pipe; standard error is read to the end first, which could still stall if
-        // standard output fills meanwhile.
-        prHHC.StandardError.ReadToEnd();
+        // Both redirected streams are drained before waiting, standard error in the background
+        // while standard output is read to the end, so the compiler cannot block on a full pipe.
+        prHHC.BeginErrorReadLine();
         prHHC.StandardOutput.ReadToEnd();
         prHHC.WaitForExit();
 
@@ -180,6 +186,9 @@ namespace TormeVia.Tools
       }
       catch (Exception ee)
       {
+        // The writer still open and the temp folder go with the failed run.
+        if (sw != null) sw.Close();
+        if (Directory.Exists(szTemp)) Directory.Delete(szTemp, true);
         MessageBox.Show("Generating of chm failed:\n" + ee.ToString(), "TormeVia Tools", MessageBoxButtons.OK, MessageBoxIcon.Error);
       }
       // Always returns null; the result is reported only through message boxes.
