@@ -158,8 +158,8 @@ namespace  TormeVia.Tools.WebUpdate
 					Directory.CreateDirectory (p);
 				
 
-					FileStream fs = File.Create (target);
 					byte[] b = System.Convert.FromBase64String (file.InnerText);
+					FileStream fs = File.Create (target);
 					fs.Write (b,0,b.Length);
 					fs.Close ();
 				
