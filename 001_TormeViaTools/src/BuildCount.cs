@@ -298,7 +298,6 @@ namespace TormeVia.Tools
 		// Clears earlier results, so the build node holds only this run's projects.
 		buildNode.RemoveAll();
 		appMain = app;
-		String	startupDir = Path.GetDirectoryName(app.Solution.FullName);
 		foreach (Project proj in app.Solution)
 		{
 			try
@@ -349,7 +348,6 @@ namespace TormeVia.Tools
 			buildNode = doc.DocumentElement.AppendChild(doc.CreateElement("build"));
 		buildNode.RemoveAll();
 		appMain = app;
-		String	startupDir = Path.GetDirectoryName(app.Solution.FullName);
 		foreach (Project proj in app.Solution)
 		{
 			if (Connect.Progress != null)

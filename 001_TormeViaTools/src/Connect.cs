@@ -293,7 +293,7 @@
         			{
 						case "TormeVia.Tools.Connect.CmdLineCnt":           // count lines
 						{
-							Progress.ProgressMax = ((_Solution)applicationObject.Solution).Projects.Count;
+							Progress.ProgressMax = applicationObject.Solution.Projects.Count;
 							Progress.ProgressValue = 0;
 							XmlDocument docConf = new XmlDocument();
 							docConf.Load(szAppDirectory + "\\settings.xml");
@@ -307,7 +307,7 @@
 						{
 							// Three passes run per project (build count, documentation, lines), so
 							// the maximum is the project count times 3.
-							Progress.ProgressMax = ((_Solution)applicationObject.Solution).Projects.Count * 3;
+							Progress.ProgressMax = applicationObject.Solution.Projects.Count * 3;
 							Progress.ProgressValue = 0;
 							XmlDocument docConf = new XmlDocument();
 							docConf.Load(szAppDirectory + "\\settings.xml");
@@ -328,7 +328,7 @@
 						}
 						case "TormeVia.Tools.Connect.CmdDocGen":            // generate doc
 						{
-							Progress.ProgressMax = ((_Solution)applicationObject.Solution).Projects.Count;
+							Progress.ProgressMax = applicationObject.Solution.Projects.Count;
 							Progress.ProgressValue = 0;
 							DocGen gen = new DocGen(applicationObject, docSolution);
 							gen.Generate();
@@ -338,7 +338,7 @@
 						}
 						case "TormeVia.Tools.Connect.CmdBuildCnt":           // count build
 						{
-							Progress.ProgressMax = ((_Solution)applicationObject.Solution).Projects.Count;
+							Progress.ProgressMax = applicationObject.Solution.Projects.Count;
 							Progress.ProgressValue = 0;
 							BuildCount bc = new BuildCount();
 							bc.Run(applicationObject, docSolution);
@@ -357,7 +357,7 @@
 						}
         			}
 
-					string szFile = ((_Solution)applicationObject.Solution).FileName;
+					string szFile = applicationObject.Solution.FileName;
 					// Swaps the solution file's extension for .esd. For example, C:\W\App.sln
 					// becomes C:\W\App.esd. A name without an extension just gets .esd appended.
 					string szOut = szFile.Substring(0, szFile.Length - Path.GetExtension(szFile).Length) + ".esd";
@@ -393,7 +393,7 @@
 						reminderCtrl.CtrlDisable();
 
 						if (docSolution == null) return;
-						string szTemp = ((_Solution)applicationObject.Solution).FileName;
+						string szTemp = applicationObject.Solution.FileName;
 						string szOut = szTemp.Substring(0, szTemp.Length - Path.GetExtension(szTemp).Length) + ".esd";
 						btnBuildCnt.Enabled = btnDocGen.Enabled = btnLineCnt.Enabled = btnVerHistS.Enabled = btnSummary.Enabled = btnVerHist.Enabled = false;
 						docSolution.Save(szOut);
@@ -406,7 +406,7 @@
 
 				public void OnSolutionOpened()
 				{
-					string szTemp = ((_Solution)applicationObject.Solution).FileName;
+					string szTemp = applicationObject.Solution.FileName;
 					string szOut = szTemp.Substring(0, szTemp.Length - Path.GetExtension(szTemp).Length) + ".esd";
 					docSolution = new XmlDocument();
 					// With no resolver, loading the .esd file does not fetch external DTDs or
@@ -414,10 +414,10 @@
 					docSolution.XmlResolver = null;
 					if (File.Exists(szOut)) docSolution.Load(szOut);
 					else docSolution.AppendChild(docSolution.CreateElement("solution"));
-					if ((XmlAttribute)docSolution.DocumentElement.Attributes["name"] == null) docSolution.DocumentElement.Attributes.Append(docSolution.CreateAttribute("name"));
+					if (docSolution.DocumentElement.Attributes["name"] == null) docSolution.DocumentElement.Attributes.Append(docSolution.CreateAttribute("name"));
 					// The name is refreshed on every open, so renaming the solution file updates
 					// it.
-					docSolution.DocumentElement.Attributes["name"].Value = Path.GetFileNameWithoutExtension(((_Solution)applicationObject.Solution).FullName);
+					docSolution.DocumentElement.Attributes["name"].Value = Path.GetFileNameWithoutExtension(applicationObject.Solution.FullName);
 					bSolOpened = true;
 					reminderCtrl.CtrlEnable();
 					reminderCtrl.LoadData(docSolution);
@@ -472,7 +472,7 @@
             
 				private void ProcessXsltOutput(XmlDocument docStg, string szRun, string szType, string szDir)
 				{
-					string szPath = ((_Solution)applicationObject.Solution).FileName;
+					string szPath = applicationObject.Solution.FileName;
 					// Output folder is the solution folder, then output/@dir, then the type. For
 					// example, App.sln in C:\W with dir "doc" and type "lines" gives
 					// C:\W\doc\lines.
@@ -502,9 +502,9 @@
 								XmlNode nodeDoc = docSolution.SelectSingleNode("//solution/" + szType);
 								docTrans.DocumentElement.ChildNodes[0].InnerXml = nodeDoc == null ? "" : nodeDoc.InnerXml;
 							}
-							docTrans.DocumentElement.Attributes.Append((XmlAttribute)docTrans.CreateAttribute("name"));
+							docTrans.DocumentElement.Attributes.Append(docTrans.CreateAttribute("name"));
 							// Requires the name attribute that OnSolutionOpened sets.
-							docTrans.DocumentElement.Attributes["name"].Value = ((XmlAttribute)docSolution.DocumentElement.Attributes["name"]).Value;
+							docTrans.DocumentElement.Attributes["name"].Value = docSolution.DocumentElement.Attributes["name"].Value;
 							docTrans.Save(szPath + "\\index.xml");
 							applicationObject.ItemOperations.Navigate(szPath + "\\index.xml", vsNavigateOptions.vsNavigateOptionsNewWindow);
 							break;
@@ -532,7 +532,7 @@
 
 				private void ProcessDllOutput(XmlDocument docStg, string szRun, string szType, string szDir, string szCls)
 				{
-					string szPath = ((_Solution)applicationObject.Solution).FileName;
+					string szPath = applicationObject.Solution.FileName;
 					szPath = szPath.Substring(0, szPath.Length - Path.GetFileName(szPath).Length - 1) + "\\" + docStg.SelectSingleNode("//estools/output/@dir").Value + "\\" + szType;
 					Directory.CreateDirectory(szPath);
 					Assembly asmGen = Assembly.LoadFile(szDir + "\\" + szRun);

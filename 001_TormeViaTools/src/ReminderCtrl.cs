@@ -260,7 +260,7 @@ namespace TormeVia.Tools {
     private void btnDel_Click(object sender, System.EventArgs e) {
       if (nCur == null) return;
 
-      if (DialogResult.Yes == MessageBox.Show("'" + (string)comboNotes.SelectedItem +
+      if (DialogResult.Yes == MessageBox.Show("'" + comboNotes.SelectedItem +
         "' will be deleted permanently.", "TormeVia Tools",
         MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation)) {
 
