@@ -88,197 +88,197 @@ namespace TormeVia.Tools.Settings
             this.groupBox1.Controls.Add(this.label1);
             this.groupBox1.Location = new Point(8, 8);
             this.groupBox1.Name = "groupBox1";
-            this.groupBox1.Size = new Size(0x148, 0xe8);
+            this.groupBox1.Size = new Size(328, 232);
             this.groupBox1.TabIndex = 5;
             this.groupBox1.TabStop = false;
             this.groupBox1.Text = "Active styles";
-            this.label6.Location = new Point(0x18, 0x18);
+            this.label6.Location = new Point(24, 24);
             this.label6.Name = "label6";
-            this.label6.Size = new Size(0x120, 0x20);
-            this.label6.TabIndex = 0xf;
+            this.label6.Size = new Size(288, 32);
+            this.label6.TabIndex = 15;
             this.label6.Text = "If you want to use same style for generating specified type of document, mark checkbox and select style.";
             this.checkSum.Checked = true;
             this.checkSum.CheckState = CheckState.Checked;
-            this.checkSum.Location = new Point(0x70, 0xc0);
+            this.checkSum.Location = new Point(112, 192);
             this.checkSum.Name = "checkSum";
-            this.checkSum.Size = new Size(0x18, 0x18);
+            this.checkSum.Size = new Size(24, 24);
             this.checkSum.TabIndex = 14;
             this.checkSum.CheckedChanged += new EventHandler(this.checkLines_CheckedChanged);
             this.checkStruct.Checked = true;
             this.checkStruct.CheckState = CheckState.Checked;
-            this.checkStruct.Location = new Point(0x70, 160);
+            this.checkStruct.Location = new Point(112, 160);
             this.checkStruct.Name = "checkStruct";
-            this.checkStruct.Size = new Size(0x18, 0x18);
+            this.checkStruct.Size = new Size(24, 24);
             this.checkStruct.TabIndex = 13;
             this.checkStruct.CheckedChanged += new EventHandler(this.checkLines_CheckedChanged);
             this.checkHistory.Checked = true;
             this.checkHistory.CheckState = CheckState.Checked;
-            this.checkHistory.Location = new Point(0x70, 0x84);
+            this.checkHistory.Location = new Point(112, 132);
             this.checkHistory.Name = "checkHistory";
-            this.checkHistory.Size = new Size(0x18, 0x18);
+            this.checkHistory.Size = new Size(24, 24);
             this.checkHistory.TabIndex = 12;
             this.checkHistory.CheckedChanged += new EventHandler(this.checkLines_CheckedChanged);
             this.checkLines.Checked = true;
             this.checkLines.CheckState = CheckState.Checked;
-            this.checkLines.Location = new Point(0x70, 100);
+            this.checkLines.Location = new Point(112, 100);
             this.checkLines.Name = "checkLines";
-            this.checkLines.Size = new Size(0x18, 0x18);
+            this.checkLines.Size = new Size(24, 24);
             this.checkLines.TabIndex = 11;
             this.checkLines.CheckedChanged += new EventHandler(this.checkLines_CheckedChanged);
             this.checkBuild.Checked = true;
             this.checkBuild.CheckState = CheckState.Checked;
-            this.checkBuild.Location = new Point(0x70, 0x44);
+            this.checkBuild.Location = new Point(112, 68);
             this.checkBuild.Name = "checkBuild";
-            this.checkBuild.Size = new Size(0x18, 0x18);
+            this.checkBuild.Size = new Size(24, 24);
             this.checkBuild.TabIndex = 10;
             this.checkBuild.CheckedChanged += new EventHandler(this.checkLines_CheckedChanged);
             this.comboSum.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
             this.comboSum.DropDownStyle = ComboBoxStyle.DropDownList;
-            this.comboSum.Location = new Point(0x88, 0xc0);
+            this.comboSum.Location = new Point(136, 192);
             this.comboSum.Name = "comboSum";
-            this.comboSum.Size = new Size(0xac, 0x15);
+            this.comboSum.Size = new Size(172, 21);
             this.comboSum.TabIndex = 9;
             this.comboStruct.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
             this.comboStruct.DropDownStyle = ComboBoxStyle.DropDownList;
-            this.comboStruct.Location = new Point(0x88, 160);
+            this.comboStruct.Location = new Point(136, 160);
             this.comboStruct.Name = "comboStruct";
-            this.comboStruct.Size = new Size(0xac, 0x15);
+            this.comboStruct.Size = new Size(172, 21);
             this.comboStruct.TabIndex = 8;
             this.comboHist.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
             this.comboHist.DropDownStyle = ComboBoxStyle.DropDownList;
-            this.comboHist.Location = new Point(0x88, 0x84);
+            this.comboHist.Location = new Point(136, 132);
             this.comboHist.Name = "comboHist";
-            this.comboHist.Size = new Size(0xac, 0x15);
+            this.comboHist.Size = new Size(172, 21);
             this.comboHist.TabIndex = 7;
             this.comboLines.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
             this.comboLines.DropDownStyle = ComboBoxStyle.DropDownList;
-            this.comboLines.Location = new Point(0x88, 100);
+            this.comboLines.Location = new Point(136, 100);
             this.comboLines.Name = "comboLines";
-            this.comboLines.Size = new Size(0xac, 0x15);
+            this.comboLines.Size = new Size(172, 21);
             this.comboLines.TabIndex = 6;
             this.comboBuild.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
             this.comboBuild.DropDownStyle = ComboBoxStyle.DropDownList;
-            this.comboBuild.Location = new Point(0x88, 0x44);
+            this.comboBuild.Location = new Point(136, 68);
             this.comboBuild.Name = "comboBuild";
-            this.comboBuild.Size = new Size(0xac, 0x15);
+            this.comboBuild.Size = new Size(172, 21);
             this.comboBuild.TabIndex = 5;
-            this.label5.Location = new Point(0x18, 0x48);
+            this.label5.Location = new Point(24, 72);
             this.label5.Name = "label5";
             this.label5.TabIndex = 4;
             this.label5.Text = "Build counter:";
-            this.label4.Location = new Point(0x18, 0xc4);
+            this.label4.Location = new Point(24, 196);
             this.label4.Name = "label4";
             this.label4.TabIndex = 3;
             this.label4.Text = "Summary:";
-            this.label3.Location = new Point(0x18, 0x68);
+            this.label3.Location = new Point(24, 104);
             this.label3.Name = "label3";
             this.label3.TabIndex = 2;
             this.label3.Text = "Line counter:";
-            this.label2.Location = new Point(0x18, 0x88);
+            this.label2.Location = new Point(24, 136);
             this.label2.Name = "label2";
             this.label2.TabIndex = 1;
             this.label2.Text = "Versin history:";
-            this.label1.Location = new Point(0x18, 0xa4);
+            this.label1.Location = new Point(24, 164);
             this.label1.Name = "label1";
             this.label1.TabIndex = 0;
             this.label1.Text = "Structure report:";
             base.Controls.Add(this.groupBox1);
             base.Name = "StylesSettings";
-            base.Size = new Size(0x158, 0x100);
+            base.Size = new Size(344, 256);
             this.groupBox1.ResumeLayout(false);
             base.ResumeLayout(false);
         }
 
         public void LoadSettings(XmlNode nd)
         {
-            int num;
-            int index;
+            int nSel;
+            int nIndex;
             // Each block follows the same pattern. An unchecked box and a disabled combo stand for
             // "[user]". If the stored uname matches no style, the selection falls back to index 0.
-            string str = nd.Attributes["build"].Value;
-            num = 0;
-            if (str == "[user]")
+            string szUname = nd.Attributes["build"].Value;
+            nSel = 0;
+            if (szUname == "[user]")
             {
                 // Tags are still null here, so the CheckedChanged handler does nothing. That is
                 // why the combo is disabled by hand.
                 this.checkBuild.Checked = false;
                 this.comboBuild.Enabled = false;
             }
-            // Only styles of this type are listed. Item order matches document order, so index is
+            // Only styles of this type are listed. Item order matches document order, so nIndex is
             // where uname was found.
             foreach (XmlNode node in nd.OwnerDocument.SelectNodes("//estools/styles/style[@type='build']"))
             {
-                index = this.comboBuild.Items.Add(new StyleNode(node));
-                if (node.Attributes["uname"].Value == str)
+                nIndex = this.comboBuild.Items.Add(new StyleNode(node));
+                if (node.Attributes["uname"].Value == szUname)
                 {
-                    num = index;
+                    nSel = nIndex;
                 }
             }
-            this.comboBuild.SelectedIndex = num;
-            str = nd.Attributes["lines"].Value;
-            num = 0;
-            if (str == "[user]")
+            this.comboBuild.SelectedIndex = nSel;
+            szUname = nd.Attributes["lines"].Value;
+            nSel = 0;
+            if (szUname == "[user]")
             {
                 this.checkLines.Checked = false;
                 this.comboLines.Enabled = false;
             }
-            foreach (XmlNode node2 in nd.OwnerDocument.SelectNodes("//estools/styles/style[@type='lines']"))
+            foreach (XmlNode node in nd.OwnerDocument.SelectNodes("//estools/styles/style[@type='lines']"))
             {
-                index = this.comboLines.Items.Add(new StyleNode(node2));
-                if (node2.Attributes["uname"].Value == str)
+                nIndex = this.comboLines.Items.Add(new StyleNode(node));
+                if (node.Attributes["uname"].Value == szUname)
                 {
-                    num = index;
+                    nSel = nIndex;
                 }
             }
-            this.comboLines.SelectedIndex = num;
-            str = nd.Attributes["structure"].Value;
-            num = 0;
-            if (str == "[user]")
+            this.comboLines.SelectedIndex = nSel;
+            szUname = nd.Attributes["structure"].Value;
+            nSel = 0;
+            if (szUname == "[user]")
             {
                 this.checkStruct.Checked = false;
                 this.comboStruct.Enabled = false;
             }
-            foreach (XmlNode node3 in nd.OwnerDocument.SelectNodes("//estools/styles/style[@type='structure']"))
+            foreach (XmlNode node in nd.OwnerDocument.SelectNodes("//estools/styles/style[@type='structure']"))
             {
-                index = this.comboStruct.Items.Add(new StyleNode(node3));
-                if (node3.Attributes["uname"].Value == str)
+                nIndex = this.comboStruct.Items.Add(new StyleNode(node));
+                if (node.Attributes["uname"].Value == szUname)
                 {
-                    num = index;
+                    nSel = nIndex;
                 }
             }
-            this.comboStruct.SelectedIndex = num;
-            str = nd.Attributes["history"].Value;
-            num = 0;
-            if (str == "[user]")
+            this.comboStruct.SelectedIndex = nSel;
+            szUname = nd.Attributes["history"].Value;
+            nSel = 0;
+            if (szUname == "[user]")
             {
                 this.checkHistory.Checked = false;
                 this.comboHist.Enabled = false;
             }
-            foreach (XmlNode node4 in nd.OwnerDocument.SelectNodes("//estools/styles/style[@type='history']"))
+            foreach (XmlNode node in nd.OwnerDocument.SelectNodes("//estools/styles/style[@type='history']"))
             {
-                index = this.comboHist.Items.Add(new StyleNode(node4));
-                if (node4.Attributes["uname"].Value == str)
+                nIndex = this.comboHist.Items.Add(new StyleNode(node));
+                if (node.Attributes["uname"].Value == szUname)
                 {
-                    num = index;
+                    nSel = nIndex;
                 }
             }
-            this.comboHist.SelectedIndex = num;
-            str = nd.Attributes["summary"].Value;
-            num = 0;
-            if (str == "[user]")
+            this.comboHist.SelectedIndex = nSel;
+            szUname = nd.Attributes["summary"].Value;
+            nSel = 0;
+            if (szUname == "[user]")
             {
                 this.checkSum.Checked = false;
                 this.comboSum.Enabled = false;
             }
-            foreach (XmlNode node5 in nd.OwnerDocument.SelectNodes("//estools/styles/style[@type='summary']"))
+            foreach (XmlNode node in nd.OwnerDocument.SelectNodes("//estools/styles/style[@type='summary']"))
             {
-                index = this.comboSum.Items.Add(new StyleNode(node5));
-                if (node5.Attributes["uname"].Value == str)
+                nIndex = this.comboSum.Items.Add(new StyleNode(node));
+                if (node.Attributes["uname"].Value == szUname)
                 {
-                    num = index;
+                    nSel = nIndex;
                 }
             }
-            this.comboSum.SelectedIndex = num;
+            this.comboSum.SelectedIndex = nSel;
             // Tags are linked only after every box is set. This keeps the load-time CheckedChanged
             // events from touching the combos.
             this.checkLines.Tag = this.comboLines;
@@ -295,10 +295,10 @@ namespace TormeVia.Tools.Settings
         /// </summary>
         private void checkLines_CheckedChanged(object sender, EventArgs e)
         {
-            ComboBox tag = (ComboBox) ((CheckBox) sender).Tag;
-            if (tag != null)
+            ComboBox combo = (ComboBox) ((CheckBox) sender).Tag;
+            if (combo != null)
             {
-                tag.Enabled = ((CheckBox) sender).Checked;
+                combo.Enabled = ((CheckBox) sender).Checked;
             }
         }
 

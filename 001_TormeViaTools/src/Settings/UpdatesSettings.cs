@@ -51,26 +51,26 @@ namespace TormeVia.Tools.Settings
             this.groupBox1.Controls.Add(this.label1);
             this.groupBox1.Location = new Point(8, 8);
             this.groupBox1.Name = "groupBox1";
-            this.groupBox1.Size = new Size(0x148, 0x90);
+            this.groupBox1.Size = new Size(328, 144);
             this.groupBox1.TabIndex = 5;
             this.groupBox1.TabStop = false;
-            this.label1.Location = new Point(0x10, 0x10);
+            this.label1.Location = new Point(16, 16);
             this.label1.Name = "label1";
             this.label1.TabIndex = 0;
             this.label1.Text = "Uninstall style:";
             this.comboStyles.DropDownStyle = ComboBoxStyle.DropDownList;
-            this.comboStyles.Location = new Point(0x30, 40);
+            this.comboStyles.Location = new Point(48, 40);
             this.comboStyles.Name = "comboStyles";
-            this.comboStyles.Size = new Size(240, 0x15);
+            this.comboStyles.Size = new Size(240, 21);
             this.comboStyles.TabIndex = 1;
-            this.btnRem.Location = new Point(0xd0, 0x48);
+            this.btnRem.Location = new Point(208, 72);
             this.btnRem.Name = "btnRem";
             this.btnRem.TabIndex = 2;
             this.btnRem.Text = "Uninstall";
             this.btnRem.Click += new EventHandler(this.btnRem_Click);
             base.Controls.Add(this.groupBox1);
             base.Name = "UpdatesSettings";
-            base.Size = new Size(0x158, 0xb0);
+            base.Size = new Size(344, 176);
             this.groupBox1.ResumeLayout(false);
             base.ResumeLayout(false);
         }
@@ -103,46 +103,46 @@ namespace TormeVia.Tools.Settings
         /// </summary>
         public void SaveSettings()
         {
-            XmlDocument ownerDocument = this.NodeData.OwnerDocument;
-            string str = ownerDocument.SelectSingleNode("//estools/@appdir").Value;
-            foreach (XmlNode node in this.arRemove)
+            XmlDocument docStg = this.NodeData.OwnerDocument;
+            string szAppDir = docStg.SelectSingleNode("//estools/@appdir").Value;
+            foreach (XmlNode nodeUpdate in this.arRemove)
             {
-                string str2 = node.Attributes["uname"].Value;
-                foreach (XmlNode node3 in ownerDocument.SelectNodes("//*[@uname='" + str2 + "']"))
+                string szUname = nodeUpdate.Attributes["uname"].Value;
+                foreach (XmlNode nodeOwned in docStg.SelectNodes("//*[@uname='" + szUname + "']"))
                 {
-                    node3.ParentNode.RemoveChild(node3);
+                    nodeOwned.ParentNode.RemoveChild(nodeOwned);
                 }
-                XmlNode node2 = ownerDocument.SelectSingleNode("//estools/userdata/" + str2);
-                if (node2 != null)
+                XmlNode nodeUser = docStg.SelectSingleNode("//estools/userdata/" + szUname);
+                if (nodeUser != null)
                 {
-                    node2.ParentNode.RemoveChild(node2);
+                    nodeUser.ParentNode.RemoveChild(nodeUser);
                 }
-                foreach (XmlNode node4 in ownerDocument.SelectSingleNode("//estools/display").Attributes)
+                foreach (XmlNode attrDisplay in docStg.SelectSingleNode("//estools/display").Attributes)
                 {
-                    if (node4.Value == str2)
+                    if (attrDisplay.Value == szUname)
                     {
-                        node4.Value = "[user]";
+                        attrDisplay.Value = "[user]";
                     }
                 }
                 // Moved files are numbered from the current count in Temp. With 3 files already
                 // there, they become 3.tmp, 4.tmp and so on.
-                int length = Directory.GetFiles(str + @"\Temp").Length;
+                int nTemp = Directory.GetFiles(szAppDir + @"\Temp").Length;
                 // Each child node's text is a file path relative to appdir.
-                foreach (XmlNode node5 in node)
+                foreach (XmlNode nodeFile in nodeUpdate)
                 {
-                    File.Move(str + @"\" + node5.InnerText, str + @"\Temp\" + length++ + ".tmp");
-                    string path = str + @"\" + node5.InnerText;
+                    File.Move(szAppDir + @"\" + nodeFile.InnerText, szAppDir + @"\Temp\" + nTemp++ + ".tmp");
+                    string szPath = szAppDir + @"\" + nodeFile.InnerText;
                     while (true)
                     {
                         // Cuts off the last path segment and its separator, so "C:\a\b\f.xsl"
                         // becomes "C:\a\b". Empty parent directories are deleted going up,
                         // stopping at the first one that still has content.
-                        path = path.Substring(0, (path.Length - 1) - Path.GetFileName(path).Length);
+                        szPath = szPath.Substring(0, (szPath.Length - 1) - Path.GetFileName(szPath).Length);
                         try
                         {
-                            if ((Directory.GetFiles(path).Length == 0) && (Directory.GetDirectories(path).Length == 0))
+                            if ((Directory.GetFiles(szPath).Length == 0) && (Directory.GetDirectories(szPath).Length == 0))
                             {
-                                Directory.Delete(path, false);
+                                Directory.Delete(szPath, false);
                             }
                             else
                             {
