@@ -11,91 +11,91 @@ namespace  TormeVia.Tools.WebUpdate
 		private static void Main (string[] args)
 		{
 			try{ 
-				XmlNode     node1,node2;
-				XmlDocument doc1 = new XmlDocument ();
-				XmlDocument doc2 = new XmlDocument ();
+				XmlNode     nodeUpdate,nodeEntry;
+				XmlDocument docPkg = new XmlDocument ();
+				XmlDocument docStg = new XmlDocument ();
 				// Clearing the resolver stops either document from fetching external DTDs or
 				// entities while it loads.
-				doc1.XmlResolver = null;
-				doc2.XmlResolver = null;
+				docPkg.XmlResolver = null;
+				docStg.XmlResolver = null;
 
-				doc2.Load (Application.StartupPath+"\\settings.xml");
+				docStg.Load (Application.StartupPath+"\\settings.xml");
 				// args[0] must be the package path; with no argument the index throws and the
 				// error box is shown.
-				doc1.Load (args[0]);
-				string fname = doc1.SelectSingleNode ("//estwu/info/@name").Value;
-				string uname = doc1.SelectSingleNode ("//estwu/info/@uname").Value;
+				docPkg.Load (args[0]);
+				string fname = docPkg.SelectSingleNode ("//estwu/info/@name").Value;
+				string uname = docPkg.SelectSingleNode ("//estwu/info/@uname").Value;
 				// The esid attribute is optional; an empty value means no esid attribute is
 				// written.
-				string esid  = doc1.SelectSingleNode ("//estwu/info/@esid")==null? "":doc1.SelectSingleNode ("//estwu/info/@esid").Value;
+				string esid  = docPkg.SelectSingleNode ("//estwu/info/@esid")==null? "":docPkg.SelectSingleNode ("//estwu/info/@esid").Value;
 
-				node1 = null;
+				nodeUpdate = null;
 				// The last update whose uname matches wins; one match is enough to refuse
 				// installation.
-				foreach (XmlNode update in doc2.SelectNodes ("//estools/updates/update"))
-					if (update.Attributes["uname"]!=null && update.Attributes["uname"].Value==uname) node1 = update;
-				if(node1!=null) {
+				foreach (XmlNode update in docStg.SelectNodes ("//estools/updates/update"))
+					if (update.Attributes["uname"]!=null && update.Attributes["uname"].Value==uname) nodeUpdate = update;
+				if(nodeUpdate!=null) {
 					MessageBox.Show ("You already have this update installed.\nIf you want to reinstall it, you have to temove it first.","TormeVia Tools",
 							 MessageBoxButtons.OK,MessageBoxIcon.Warning);
 
 					return;
 				}
 
-				node1 = doc2.CreateElement ("update");
-				doc2.SelectSingleNode ("//estools/updates").AppendChild (node1);
+				nodeUpdate = docStg.CreateElement ("update");
+				docStg.SelectSingleNode ("//estools/updates").AppendChild (nodeUpdate);
 
-				XmlAttribute attr = doc2.CreateAttribute ("name");
+				XmlAttribute attr = docStg.CreateAttribute ("name");
 				attr.Value = fname;
-				node1.Attributes.Append (attr);
+				nodeUpdate.Attributes.Append (attr);
 
-				attr = doc2.CreateAttribute ("uname");
+				attr = docStg.CreateAttribute ("uname");
 				attr.Value = uname;
-				node1.Attributes.Append (attr);
+				nodeUpdate.Attributes.Append (attr);
 
 				if(esid!="") {
-					attr = doc2.CreateAttribute ("esid");
-					node1.Attributes.Append (attr);
+					attr = docStg.CreateAttribute ("esid");
+					nodeUpdate.Attributes.Append (attr);
 					attr.Value = esid;
 				}
 
 
-				XmlNodeList nodes1 = doc1.SelectNodes ("//estwu/settings/options");
-				if (nodes1 != null && nodes1.Count>0) {
+				XmlNodeList nodesOptions = docPkg.SelectNodes ("//estwu/settings/options");
+				if (nodesOptions != null && nodesOptions.Count>0) {
 					// Option pages go into the dir marked dyn='yes'; a settings file without it
 					// makes the append below throw.
-					XmlNode nodesx = doc2.SelectSingleNode ("//estools/options/dir[@dyn='yes']");
+					XmlNode nodeDyn = docStg.SelectSingleNode ("//estools/options/dir[@dyn='yes']");
 					
 
-					node2 = doc2.CreateElement (uname);
-					doc2.SelectSingleNode ("//estools/userdata").AppendChild (node2);
-					foreach (XmlNode attribute in doc1.SelectSingleNode ("//estwu/settings/options/values").Attributes){
-						attr = doc2.CreateAttribute (attribute.Name);
+					nodeEntry = docStg.CreateElement (uname);
+					docStg.SelectSingleNode ("//estools/userdata").AppendChild (nodeEntry);
+					foreach (XmlNode attribute in docPkg.SelectSingleNode ("//estwu/settings/options/values").Attributes){
+						attr = docStg.CreateAttribute (attribute.Name);
 						attr.Value = attribute.Value;
-						node2.Attributes.Append (attr);
+						nodeEntry.Attributes.Append (attr);
 					}
 				
 				
 				
-					foreach(XmlNode node in doc1.SelectNodes ("//estwu/settings/options/page")) {
-						XmlNode childnode = doc2.CreateElement ("page");
-						nodesx.AppendChild (childnode);
-						attr = doc2.CreateAttribute ("name");
+					foreach(XmlNode node in docPkg.SelectNodes ("//estwu/settings/options/page")) {
+						XmlNode childnode = docStg.CreateElement ("page");
+						nodeDyn.AppendChild (childnode);
+						attr = docStg.CreateAttribute ("name");
 						childnode.Attributes.Append (attr);
 						attr.Value = node.Attributes["name"].Value;
 
-						attr = doc2.CreateAttribute ("class");
+						attr = docStg.CreateAttribute ("class");
 						childnode.Attributes.Append (attr);
 						attr.Value = node.Attributes["class"].Value;
 					
-						attr = doc2.CreateAttribute ("assembly");
+						attr = docStg.CreateAttribute ("assembly");
 						childnode.Attributes.Append (attr);
 						attr.Value = node.Attributes["assembly"].Value;
 					
-						attr = doc2.CreateAttribute ("uname");
+						attr = docStg.CreateAttribute ("uname");
 						childnode.Attributes.Append (attr);
 						attr.Value = uname;
 
-						attr = doc2.CreateAttribute ("settings");
+						attr = docStg.CreateAttribute ("settings");
 						childnode.Attributes.Append (attr);
 						// The settings attribute is an XPath to the userdata element named after
 						// uname.
@@ -104,58 +104,56 @@ namespace  TormeVia.Tools.WebUpdate
 
 				}
 
-				XmlNode nodes = doc2.SelectSingleNode ("//estools/styles");
-				foreach(XmlNode node in doc1.SelectNodes ("//estwu/settings/style")){
-					XmlNode childnode = doc2.CreateElement ("style");
-					nodes.AppendChild (childnode);
-					attr = doc2.CreateAttribute ("directory");
+				XmlNode nodeStyles = docStg.SelectSingleNode ("//estools/styles");
+				foreach(XmlNode node in docPkg.SelectNodes ("//estwu/settings/style")){
+					XmlNode childnode = docStg.CreateElement ("style");
+					nodeStyles.AppendChild (childnode);
+					attr = docStg.CreateAttribute ("directory");
 					childnode.Attributes.Append (attr);
 					attr.Value = node.Attributes["directory"].Value;
 				
-					attr = doc2.CreateAttribute ("type");
+					attr = docStg.CreateAttribute ("type");
 					childnode.Attributes.Append (attr);
 					attr.Value = node.Attributes["type"].Value;
 				
 
-					attr = doc2.CreateAttribute ("runtype");
+					attr = docStg.CreateAttribute ("runtype");
 					childnode.Attributes.Append (attr);
 					attr.Value = node.Attributes["runtype"].Value;
 				
 
-					attr = doc2.CreateAttribute ("run");
+					attr = docStg.CreateAttribute ("run");
 					childnode.Attributes.Append (attr);
 					attr.Value = node.Attributes["run"].Value;
 					if(node.Attributes["class"]!=null) {
-						attr = doc2.CreateAttribute ("class");
+						attr = docStg.CreateAttribute ("class");
 						childnode.Attributes.Append (attr);
 						attr.Value = node.Attributes["class"].Value;
 					}
 				
 
-					attr = doc2.CreateAttribute ("name");
+					attr = docStg.CreateAttribute ("name");
 					childnode.Attributes.Append (attr);
 					attr.Value = fname;
 				
 
-					attr = doc2.CreateAttribute ("uname");
+					attr = docStg.CreateAttribute ("uname");
 					childnode.Attributes.Append (attr);
-					attr.Value = uname;
 					attr.Value = uname;
 				}
 
-				foreach(XmlNode file in doc1.SelectNodes ("//estwu/file")) {
-					node2 = doc2.CreateElement ("file");
+				foreach(XmlNode file in docPkg.SelectNodes ("//estwu/file")) {
+					nodeEntry = docStg.CreateElement ("file");
 					// Each unpacked file is listed under the update entry.
-					node1.AppendChild (node2);
-					node2.InnerText = file.Attributes["out"].Value;
+					nodeUpdate.AppendChild (nodeEntry);
+					nodeEntry.InnerText = file.Attributes["out"].Value;
 				
 
 					string target = ResolveOutputPath (Application.StartupPath, file.Attributes["out"].Value);
-					string p = target;
 					// Removes the file name and its separator, leaving the folder to create;
 					// "C:\App\sub\a.dll" gives "C:\App\sub".
-					p=p.Substring (0,p.Length - Path.GetFileName (p).Length -1);
-					Directory.CreateDirectory (p);
+					string szDir=target.Substring (0,target.Length - Path.GetFileName (target).Length -1);
+					Directory.CreateDirectory (szDir);
 				
 
 					byte[] b = System.Convert.FromBase64String (file.InnerText);
@@ -167,7 +165,7 @@ namespace  TormeVia.Tools.WebUpdate
 
 				// Settings are written only after every file is unpacked, so any exception leaves
 				// settings.xml unchanged, though files written before the failure stay on disk.
-				doc2.Save (Application.StartupPath+"\\settings.xml");
+				docStg.Save (Application.StartupPath+"\\settings.xml");
 
 				MessageBox.Show ("Installation of '"+fname+"' was sucesfull.","TormeVia Tools",
 						 MessageBoxButtons.OK,MessageBoxIcon.Information);
