@@ -107,7 +107,7 @@ namespace TormeVia.Tools
         DoXslTransform(docSln, szTemp + @"\linesSolution.html", szAppDir + @"\Styles\unv_DefaultChm\data\lines.xslt", "Solution");
         File.Copy(szAppDir + @"\Styles\unv_DefaultChm\data\lines.gif", szTemp + @"\lines.gif");
         // One page per project name, named lines plus the name, so two projects with the same name
-        // write to the same file and the first File.Copy-free overwrite wins.
+        // write to the same file and the last one written wins.
         foreach (XmlNode nd in docSln.SelectNodes("//lines/project/@name"))
         {
           DoXslTransform(docSln, szTemp + @"\lines" + nd.Value + ".html", szAppDir + @"\Styles\unv_DefaultChm\data\lines.xslt", nd.Value);
